@@ -512,11 +512,15 @@ namespace ExcelGeneratorSaveDialogControl
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // Disposes only what InitializeComponent placed in components, then lets the base
-            // class release the control itself.
+            // Disposes what InitializeComponent placed in components, raises this class's own
+            // Disposed event, then lets the base class release the control itself.
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing && Disposed != null)
+            {
+                Disposed(this, EventArgs.Empty);
             }
             base.Dispose(disposing);
         }
@@ -530,6 +534,8 @@ namespace ExcelGeneratorSaveDialogControl
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             Filter = "(*.csv)|*.csv|(*.xls)|*.xls|All files (*.*)|*.*";
             AddExtension = true;
+            saveFileDialog.FileOk += (sender, e) => { if (onFileOkEventHandler != null) onFileOkEventHandler(this, e); };
+            saveFileDialog.HelpRequest += (sender, e) => { if (onHelpRequestEventHandler != null) onHelpRequestEventHandler(this, e); };
         }
         #endregion
     }

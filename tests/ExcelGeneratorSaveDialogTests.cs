@@ -1,8 +1,10 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -81,6 +83,40 @@ namespace ExcelGeneratorSaveDialogTests
             dialog.FileName = Path.ChangeExtension(dialog.FileName, "txt");
             Assert.Throws<ArgumentException>(() => dialog.ProcessDialogResult(DialogResult.OK));
             File.Delete(dialog.FileName);
+        }
+
+        [Fact]
+        public void InnerDialogFileOkAndHelpRequestReachTheControlsHandlers()
+        {
+            ExcelGeneratorSaveDialog dialog = new ExcelGeneratorSaveDialog();
+            object fileOkSender = null, helpSender = null;
+            dialog.FileOk += (sender, e) => { fileOkSender = sender; e.Cancel = true; };
+            dialog.HelpRequest += (sender, e) => helpSender = sender;
+            object inner = typeof(ExcelGeneratorSaveDialog)
+                .GetField("saveFileDialog", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+
+            CancelEventArgs args = new CancelEventArgs();
+            inner.GetType().GetMethod("OnFileOk", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(inner, new object[] { args });
+            inner.GetType().GetMethod("OnHelpRequest", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(inner, new object[] { EventArgs.Empty });
+
+            Assert.Same(dialog, fileOkSender);
+            Assert.True(args.Cancel);
+            Assert.Same(dialog, helpSender);
+        }
+
+        [Fact]
+        public void DisposedHandlerRunsWhenTheContainerIsDisposed()
+        {
+            Container container = new Container();
+            ExcelGeneratorSaveDialog dialog = new ExcelGeneratorSaveDialog(container);
+            object disposedSender = null;
+            dialog.Disposed += (sender, e) => disposedSender = sender;
+
+            container.Dispose();
+
+            Assert.Same(dialog, disposedSender);
         }
     }
 }
