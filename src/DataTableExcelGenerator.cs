@@ -12,6 +12,8 @@ namespace ExcelGenerator
     /// </summary>
     public class DataTableExcelGenerator : IExcelGenerator
     {
+        private static readonly char[] CsvQuotedChars = new char[] { ',', '"', '\r', '\n' };
+
         /// <summary>
         /// A header line of the column names, then one line per row. A field holding a comma, a
         /// double quote or a line break is quoted, and DBNull is an empty field.
@@ -79,7 +81,7 @@ namespace ExcelGenerator
 
         private static string CsvField(string text)
         {
-            if (text.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0)
+            if (text.IndexOfAny(CsvQuotedChars) < 0)
             {
                 return text;
             }
