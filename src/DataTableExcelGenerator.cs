@@ -52,7 +52,7 @@ namespace ExcelGenerator
             writer.Write("<Row>");
             foreach (DataColumn column in table.Columns)
             {
-                writer.Write("<Cell><Data ss:Type=\"String\">{0}</Data></Cell>", SecurityElement.Escape(column.ColumnName));
+                WriteXlsCell(writer, "String", column.ColumnName);
             }
             writer.WriteLine("</Row>");
             foreach (DataRow row in table.Rows)
@@ -67,9 +67,8 @@ namespace ExcelGenerator
                     }
                     else
                     {
-                        writer.Write("<Cell><Data ss:Type=\"{0}\">{1}</Data></Cell>",
-                            IsNumeric(column.DataType) ? "Number" : "String",
-                            SecurityElement.Escape(Convert.ToString(value, CultureInfo.InvariantCulture)));
+                        WriteXlsCell(writer, IsNumeric(column.DataType) ? "Number" : "String",
+                            Convert.ToString(value, CultureInfo.InvariantCulture));
                     }
                 }
                 writer.WriteLine("</Row>");
@@ -77,6 +76,11 @@ namespace ExcelGenerator
             writer.WriteLine("</Table>");
             writer.WriteLine("</Worksheet>");
             writer.WriteLine("</Workbook>");
+        }
+
+        private static void WriteXlsCell(StreamWriter writer, string type, string text)
+        {
+            writer.Write("<Cell><Data ss:Type=\"{0}\">{1}</Data></Cell>", type, SecurityElement.Escape(text));
         }
 
         private static string CsvField(string text)
