@@ -467,6 +467,15 @@ namespace ExcelGeneratorSaveDialogControl
             // Only DialogResult.OK triggers an export.
             if (dr == DialogResult.OK)
             {
+                // The format comes from how FileName ends, not from FilterIndex, in any case, so
+                // "Report.XLS" is a spreadsheet. Any name that merely ends in the letters "xls",
+                // even without a dot, takes the spreadsheet branch. Any other ending throws here,
+                // before OpenFile creates or truncates the file, so an existing file is kept.
+                bool xls = FileName.EndsWith("xls", StringComparison.OrdinalIgnoreCase);
+                if (!xls && !FileName.EndsWith("csv", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new ArgumentException();
+                }
                 // OpenFile opens the path held in FileName, so it is only reached after the user
                 // confirmed with OK. On Cancel or any other result the method does nothing and
                 // writes no file.
@@ -477,24 +486,13 @@ namespace ExcelGeneratorSaveDialogControl
                     // through as it stands. The table must be assigned before the dialog is shown,
                     // because it is not checked here.
                     IExcelGenerator excelGenerator = ExcelGeneratorFactory.GetExcelGenerator();
-                    // The format comes from how FileName ends, not from FilterIndex. The match is
-                    // case-sensitive, so "Report.XLS" matches neither branch and reaches the
-                    // throw. Any name that merely ends in the letters "xls", even without a dot,
-                    // takes the spreadsheet branch.
-                    if (FileName.EndsWith("xls"))
+                    if (xls)
                     {
                         excelGenerator.ConvertToXls(sw, ExportDataTable);
                     }
-                    else if (FileName.EndsWith("csv"))
-                    {
-                        excelGenerator.ConvertToCsv(sw, ExportDataTable);
-                    }
                     else
                     {
-                        // By this point OpenFile has already created or truncated the chosen file,
-                        // and nothing has been written, so leaving through this exception leaves
-                        // an empty file at FileName. The using blocks still close the stream.
-                        throw new ArgumentException();
+                        excelGenerator.ConvertToCsv(sw, ExportDataTable);
                     }
                     // Flush pushes the buffered text into the stream before Close. Close also
                     // releases the stream, and the later Dispose from the using blocks is a

@@ -41,6 +41,13 @@ namespace ExcelGeneratorSaveDialogTests
             Assert.Equal("Name,Price" + nl + "\"Tea, green\",1.5" + nl + "\"Say \"\"hi\"\"\nnow\"," + nl + "<a&b>,2" + nl,
                 File.ReadAllText(dialog.FileName));
             File.Delete(dialog.FileName);
+
+            // The ending is matched without regard to case.
+            string upper = Path.ChangeExtension(dialog.FileName, "CSV");
+            dialog.FileName = upper;
+            dialog.ProcessDialogResult(DialogResult.OK);
+            Assert.StartsWith("Name,Price" + nl, File.ReadAllText(upper));
+            File.Delete(upper);
         }
 
         [Fact]
@@ -81,7 +88,9 @@ namespace ExcelGeneratorSaveDialogTests
             Assert.False(File.Exists(dialog.FileName));
 
             dialog.FileName = Path.ChangeExtension(dialog.FileName, "txt");
+            File.WriteAllText(dialog.FileName, "kept");
             Assert.Throws<ArgumentException>(() => dialog.ProcessDialogResult(DialogResult.OK));
+            Assert.Equal("kept", File.ReadAllText(dialog.FileName));
             File.Delete(dialog.FileName);
         }
 
