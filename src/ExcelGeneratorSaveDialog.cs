@@ -467,7 +467,7 @@ namespace ExcelGeneratorSaveDialogControl
             // Only DialogResult.OK triggers an export.
             if (dr == DialogResult.OK)
             {
-                // The format comes from how FileName ends, not from FilterIndex, in any case, so
+                // The format comes from how FileName ends, ignoring case, not from FilterIndex, so
                 // "Report.XLS" is a spreadsheet. Any name that merely ends in the letters "xls",
                 // even without a dot, takes the spreadsheet branch. Any other ending throws here,
                 // before OpenFile creates or truncates the file, so an existing file is kept.
